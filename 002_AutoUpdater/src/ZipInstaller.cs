@@ -1,0 +1,23 @@
+using System.Threading.Tasks;
+using System.IO;
+
+namespace AutoUpdater
+{
+    public class ZipInstaller : Installer
+    {
+        public override async Task<bool> Install(string source, string target)
+        {
+            if (!File.Exists(source))
+            {
+                Logger.Error(Messages.FileNotFound(source));
+                return await Task.FromResult(false);
+            }
+
+            OnInstallingGame?.Invoke();
+            Logger.Info("Started unzipping the game");
+            await Task.Run(() => Zipper.Unzip(source, target));
+            Logger.Info("Game was unzipped");
+            return await Task.FromResult(true);
+        }
+    }
+}
