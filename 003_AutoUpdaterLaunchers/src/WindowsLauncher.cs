@@ -32,6 +32,7 @@ namespace AutoUpdater.Launchers
             if (!File.Exists(fullPath))
             {
                 Logger.Error(Messages.LauncherFailed(Messages.FileNotFound(fullPath)));
+                OnLauncherFailed.Invoke();
                 return;
             }
 

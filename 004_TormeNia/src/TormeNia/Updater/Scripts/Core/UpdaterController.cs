@@ -16,6 +16,7 @@ namespace TormeNia.Updater.Scripts.Core
         public TMP_Text TextVersionLauncher;
         public string RemoteVersion;
         public TMP_Text txtStatus;
+        public string LauncherStorageUrl = "https://storage.example/builds-prod/launcher/";
 
         public string CurrentProgramFolder;
         public string TempFolder;
@@ -86,7 +87,7 @@ namespace TormeNia.Updater.Scripts.Core
             bool NewVersionAvailable = false;
             string localVersion = Launcher_LocalVersionText.text;
             // Initialize the request
-            var uri = new System.Uri("https://storage.example/builds-prod/launcher/version.txt");
+            var uri = new System.Uri(LauncherStorageUrl + "version.txt");
             var request = new BestHTTP.HTTPRequest(uri, BestHTTP.HTTPMethods.Get, (req, resp) =>
             {
                 if (resp != null && resp.IsSuccess)
@@ -157,7 +158,7 @@ namespace TormeNia.Updater.Scripts.Core
         {
             txtStatus.text = "current launcher version: " + Launcher_LocalVersionText.text + " Updating to: " + RemoteVersion;
 
-            UnityWebRequest url = UnityWebRequest.Get("https://storage.example/builds-prod/launcher/Deckplanner%20Launcher.zip");
+            UnityWebRequest url = UnityWebRequest.Get(LauncherStorageUrl + "Deckplanner%20Launcher.zip");
             yield return url.SendWebRequest();
             if (url.result != UnityWebRequest.Result.Success)
             {

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace AutoUpdater
+{
+    public static class Utility
+    {
+        public static void DestroyAllChildren(Transform parent)
+        {
+            for (int i = parent.childCount - 1; i >= 0; i--)
+            {
+                Object.Destroy(parent.GetChild(i).gameObject);
+            }
+        }
+    }
+}
