@@ -201,7 +201,7 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerable<Component> Components() => roots.ToList().SelectMany(Components).ToList();
+        internal static IEnumerable<Component> Components() => roots.SelectMany(Components).ToList();
 
         private static IEnumerable<Component> Components(Transform transform) => transform.gameObject.components.Concat(transform.children.SelectMany(Components));
 
