@@ -256,7 +256,7 @@ namespace UnityEngine
         internal static float time;
     }
 
-    public enum RuntimePlatform { LinuxPlayer, WindowsPlayer, WindowsEditor }
+    public enum RuntimePlatform { LinuxPlayer, WindowsEditor }
 
     public static class Application
     {
@@ -292,9 +292,7 @@ namespace UnityEngine
 
     public struct Vector3
     {
-        public float x, y, z;
-
-        public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
+        public Vector3(float x, float y, float z) { }
     }
 
     public class HeaderAttribute : Attribute

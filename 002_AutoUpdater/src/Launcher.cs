@@ -14,7 +14,6 @@ namespace AutoUpdater
     {
         private static readonly HttpClient Http = new HttpClient();
 
-        [Header("Game")]
         public string InstallFolder = string.Empty;
         public bool QuitOnLaunchGame = true;
         public string VersionUrl = string.Empty;
