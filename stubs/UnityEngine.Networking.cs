@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
@@ -16,6 +16,8 @@ namespace UnityEngine.Networking
         public Result result { get; private set; }
         public string error { get; private set; }
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
+
+        public void Dispose() { }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri };
 

@@ -24,7 +24,7 @@ public class LauncherTests : IDisposable
         Put(storage.Folder, "game/version.txt", "2.0.1\n");
         storage.Zip("game/Deckplanner.zip", "Deckplanner.exe");
         var notes = new[] { ("2.0.0", "2026-10-01"), ("2.0.1", "2026-11-20"), ("1.9.0", "2026-08-05") }
-            .Select(n => $"{{'Content':{{'Name':'{n.Item1}','Title':'Notes','Published':'{n.Item2}','Blocks':[{{'Content':{{'Text':'Fixes'}}}}]}}}}");
+            .Select(n => $"{{'Content':{{'Name':'{n.Item1}','Title':'Notes','Published':'{n.Item2}','Blocks':[{{'Content':{{'Text':'Fixes'}}}},{{'Content':{{'Text':'More'}}}}]}}}}");
         Put(storage.Folder, "patchnotes.json", ("{'Data':[" + string.Join(",", notes) + "]}").Replace('\'', '"'));
     }
 
@@ -91,7 +91,7 @@ public class LauncherTests : IDisposable
         Until(() => Ui.patchNotesRoot.childCount == 3);
         var shown = Enumerable.Range(0, 3).Select(i => Ui.patchNotesRoot.GetChild(i).GetComponent<PatchNoteUIPrefab>()).ToList();
         Assert.Equal(new[] { "2.0.1 - Notes", "2.0.0 - Notes", "1.9.0 - Notes" }, shown.Select(note => note.TextHeader.text));
-        Assert.All(shown, note => Assert.True(note.gameObject.activeSelf));
+        Assert.All(shown, note => Assert.True(note.gameObject.activeSelf && note.TextPatchNotes.text == "Fixes\nMore\n"));
         Assert.False(Ui.PatchUi.gameObject.activeSelf);
     }
 
@@ -101,7 +101,7 @@ public class LauncherTests : IDisposable
         Start(folder);
         Assert.True(Newer("1.0.0", "1.1.0"));
         Assert.False(Newer("1.1.0", "1.0.9"));
-        Assert.False(Newer("1.0.0", "1.0.0"));
+        Assert.False(Newer("1.0.0", "1.0.0-beta"));
         Assert.True(Newer("1.9", "1.10"));
         Assert.True(Newer("1.0", "1.0.1"));
     }

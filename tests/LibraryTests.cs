@@ -19,7 +19,9 @@ public class LibraryTests
         var (username, password) = await example.OnClientAuthenticate();
         Assert.True(await example.OnServerAuthenticate(username, password));
         Assert.False(await example.OnServerAuthenticate(username, "wrong"));
-        Assert.Equal(("token", ""), await new TokenAuthenticator { Token = "token" }.OnClientAuthenticate());
+        var token = new TokenAuthenticator { Token = "token" };
+        Assert.Equal(("token", ""), await token.OnClientAuthenticate());
+        Assert.False(await token.OnServerAuthenticate("other", ""));
     }
 
     [Fact]

@@ -13,7 +13,7 @@ namespace AutoUpdater.Authentication
 
         public override async Task<bool> OnServerAuthenticate(string username, string password)
         {
-            return await Task.FromResult(true);
+            return await Task.FromResult(username == Token);
         }
     }
 }

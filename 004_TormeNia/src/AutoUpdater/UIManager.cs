@@ -93,11 +93,12 @@ namespace AutoUpdater
                 System.DateTime dateTime = System.DateTime.Parse(newPatchNote.Content.Published);
                 ui.TextPublished.text = dateTime.ToString("yyyy-MM-dd");
 
+                ui.TextPatchNotes.text = string.Empty;
                 foreach (Block block in newPatchNote.Content.Blocks)
                 {
                     if (!string.IsNullOrEmpty(block.Content.Text))
                     {
-                        ui.TextPatchNotes.text = block.Content.Text;
+                        ui.TextPatchNotes.text += block.Content.Text + "\n";
                     }
                 }
 

@@ -18,7 +18,7 @@ namespace AutoUpdater
 
         private IEnumerator GetPatchNotes()
         {
-            UnityWebRequest request = UnityWebRequest.Get(PatchNotesUrl);
+            using UnityWebRequest request = UnityWebRequest.Get(PatchNotesUrl);
             yield return request.SendWebRequest();
             if (request.result != UnityWebRequest.Result.Success)
             {

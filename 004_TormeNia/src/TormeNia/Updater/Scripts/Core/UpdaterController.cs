@@ -123,8 +123,8 @@ namespace TormeNia.Updater.Scripts.Core
 
             for (int i = 0; i < Math.Min(localVersionParts.Length, remoteVersionParts.Length); i++)
             {
-                int localPart = int.Parse(localVersionParts[i]);
-                int remotePart = int.Parse(remoteVersionParts[i]);
+                int.TryParse(localVersionParts[i], out int localPart);
+                int.TryParse(remoteVersionParts[i], out int remotePart);
 
                 if (remotePart > localPart)
                 {
@@ -158,7 +158,7 @@ namespace TormeNia.Updater.Scripts.Core
         {
             txtStatus.text = "current launcher version: " + Launcher_LocalVersionText.text + " Updating to: " + RemoteVersion;
 
-            UnityWebRequest url = UnityWebRequest.Get(LauncherStorageUrl + "Deckplanner%20Launcher.zip");
+            using UnityWebRequest url = UnityWebRequest.Get(LauncherStorageUrl + "Deckplanner%20Launcher.zip");
             yield return url.SendWebRequest();
             if (url.result != UnityWebRequest.Result.Success)
             {
