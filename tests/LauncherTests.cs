@@ -96,7 +96,7 @@ public class LauncherTests : IDisposable
     }
 
     [Fact]
-    public void IsLatestVersionAnswersWhetherANewerLauncherExists()
+    public void IsNewVersionAvailableAnswersWhetherANewerLauncherExists()
     {
         Start(folder);
         Assert.True(Newer("1.0.0", "1.1.0"));
@@ -110,7 +110,7 @@ public class LauncherTests : IDisposable
     {
         Put(storage.Folder, "launcher/version.txt", remote);
         UpdaterController.Instance.Launcher_LocalVersionText = new TextAsset(local);
-        var answer = UpdaterController.Instance.IsLatestVersion();
+        var answer = UpdaterController.Instance.IsNewVersionAvailable();
         Until(() => answer.IsCompleted);
         return answer.Result;
     }

@@ -13,8 +13,7 @@ namespace TormeNia.Updater.Scripts.Core
 
         private async void Start()
         {
-            // IsLatestVersion answers true when a newer launcher is on the storage.
-            if (await UpdaterController.Instance.IsLatestVersion() && UpdaterController.Instance.TryStartUpdateVersion())
+            if (await UpdaterController.Instance.IsNewVersionAvailable() && UpdaterController.Instance.TryStartUpdateVersion())
             {
                 return;
             }

@@ -81,7 +81,7 @@ namespace TormeNia.Updater.Scripts.Core
             }
         }
 
-        public async Task<bool> IsLatestVersion()
+        public async Task<bool> IsNewVersionAvailable()
         {
             TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
             bool NewVersionAvailable = false;
