@@ -158,18 +158,18 @@ namespace TormeNia.Updater.Scripts.Core
         {
             txtStatus.text = "current launcher version: " + Launcher_LocalVersionText.text + " Updating to: " + RemoteVersion;
 
-            using UnityWebRequest url = UnityWebRequest.Get(LauncherStorageUrl + "Deckplanner%20Launcher.zip");
-            yield return url.SendWebRequest();
-            if (url.result != UnityWebRequest.Result.Success)
+            using UnityWebRequest request = UnityWebRequest.Get(LauncherStorageUrl + "Deckplanner%20Launcher.zip");
+            yield return request.SendWebRequest();
+            if (request.result != UnityWebRequest.Result.Success)
             {
-                Debug.LogError(url.error);
+                Debug.LogError(request.error);
                 txtStatus.text = "Failed download..";
                 yield return new WaitForSeconds(2f);
                 MonoSingleton<ProjectManager>.Instance.SetActiveLauncherUi();
                 yield break;
             }
             
-            if (!WriteZipToDisk(url.downloadHandler.data))
+            if (!WriteZipToDisk(request.downloadHandler.data))
             {
                 txtStatus.text = "Failed writing zip to disk..";
                 yield return new WaitForSeconds(2f);
