@@ -87,7 +87,7 @@ namespace TormeNia.Updater.Scripts.Core
             bool NewVersionAvailable = false;
             string localVersion = Launcher_LocalVersionText.text;
             // Initialize the request
-            var uri = new System.Uri(LauncherStorageUrl + "version.txt");
+            var uri = new Uri(LauncherStorageUrl + "version.txt");
             var request = new BestHTTP.HTTPRequest(uri, BestHTTP.HTTPMethods.Get, (req, resp) =>
             {
                 if (resp != null && resp.IsSuccess)
@@ -165,7 +165,7 @@ namespace TormeNia.Updater.Scripts.Core
                 Debug.LogError(request.error);
                 txtStatus.text = "Failed download..";
                 yield return new WaitForSeconds(2f);
-                MonoSingleton<ProjectManager>.Instance.SetActiveLauncherUi();
+                ProjectManager.Instance.SetActiveLauncherUi();
                 yield break;
             }
             
@@ -173,7 +173,7 @@ namespace TormeNia.Updater.Scripts.Core
             {
                 txtStatus.text = "Failed writing zip to disk..";
                 yield return new WaitForSeconds(2f);
-                MonoSingleton<ProjectManager>.Instance.SetActiveLauncherUi();
+                ProjectManager.Instance.SetActiveLauncherUi();
                 yield break;
             }
             
@@ -188,7 +188,7 @@ namespace TormeNia.Updater.Scripts.Core
             {
                 txtStatus.text = "Failed deleting zip file..";
                 yield return new WaitForSeconds(2f);
-                MonoSingleton<ProjectManager>.Instance.SetActiveLauncherUi();
+                ProjectManager.Instance.SetActiveLauncherUi();
                 yield break;
             }
 
