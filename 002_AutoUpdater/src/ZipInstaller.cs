@@ -10,14 +10,14 @@ namespace AutoUpdater
             if (!File.Exists(source))
             {
                 Logger.Error(Messages.FileNotFound(source));
-                return await Task.FromResult(false);
+                return false;
             }
 
             OnInstallingGame?.Invoke();
             Logger.Info("Started unzipping the game");
             await Task.Run(() => Zipper.Unzip(source, target));
             Logger.Info("Game was unzipped");
-            return await Task.FromResult(true);
+            return true;
         }
     }
 }

@@ -79,8 +79,7 @@ namespace AutoUpdater
             var orderedDescending = responseRoot.Data.OrderByDescending(note =>
             {
                 // Assuming Published is a valid DateTime string
-                System.DateTime publishedDate = System.DateTime.Parse(note.Content.Published);
-                return publishedDate;
+                return System.DateTime.Parse(note.Content.Published);
             }).ToList();
 
             Utility.DestroyAllChildren(patchNotesRoot);
@@ -90,8 +89,7 @@ namespace AutoUpdater
                 PatchNoteUIPrefab ui = Instantiate(PatchUi, patchNotesRoot);
                 ui.TextHeader.text = newPatchNote.Content.Name + " - " + newPatchNote.Content.Title;
 
-                System.DateTime dateTime = System.DateTime.Parse(newPatchNote.Content.Published);
-                ui.TextPublished.text = dateTime.ToString("yyyy-MM-dd");
+                ui.TextPublished.text = System.DateTime.Parse(newPatchNote.Content.Published).ToString("yyyy-MM-dd");
 
                 ui.TextPatchNotes.text = string.Empty;
                 foreach (Block block in newPatchNote.Content.Blocks)
